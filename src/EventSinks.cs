@@ -22,8 +22,8 @@ namespace IAStorDataMgr
         public Boolean Contains(ObjRef obj)
         {
             // Reads the map without taking the lock, so it is only consistent when the caller
-            // already holds the lock on mSinks, as Add does.
-            return mObjToClient.ContainsKey(obj.URI);
+            // already holds the lock on mSinks, as Add does. A null ObjRef is never registered.
+            return obj != null && mObjToClient.ContainsKey(obj.URI);
         }
 
         /// <summary>

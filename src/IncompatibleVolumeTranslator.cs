@@ -26,7 +26,7 @@ namespace IAStorDataMgr
                 RaidLevelTable raidLevel = dataIn.GetRaidLevelById(item.RaidLevelId);
                 // A volume whose RAID level maps to Unknown is taken as unsupported by the current
                 // driver.
-                if (raidLevel.RaidLevel == RaidLevel.Unknown)
+                if (raidLevel.RaidLevel == RaidType.Unknown)
                 {
                     item.State = VolumeState.RSTe_UnsupportedRAIDType;
                 }

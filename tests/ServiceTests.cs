@@ -1,0 +1,40 @@
+using System;
+using System.Configuration;
+using System.Threading;
+using IAStorDataMgr;
+using IAStorUtil;
+using IAStorUtil.Remoting;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IAStorDataMgrSvc.Tests
+{
+    public class ServiceTests
+    {
+        [Fact]
+        public void StartedManagerAnswersPingOverRemoting()
+        {
+            using (StateFile state = new StateFile(StateFile.Sample()))
+            using (Manager manager = new Manager(new FormattedLog(Log.Instance)))
+            {
+                manager.Start();
+                IServer server = (IServer)Activator.GetObject(typeof(IServer), "tcp://localhost:" + ConfigurationManager.AppSettings["Port"] + "/" + EventRelay.ObjectUri);
+                bool answered = false;
+                for (int i = 0; i < 50 && !answered; i++)
+                {
+                    try
+                    {
+                        answered = server.Ping();
+                    }
+                    catch (System.Runtime.Remoting.RemotingException)
+                    {
+                        Thread.Sleep(100);
+                    }
+                }
+                manager.Stop();
+                Assert.True(answered);
+            }
+        }
+    }
+}
