@@ -145,43 +145,39 @@ namespace IAStorUtil.StorageAction
         public uint NewMode { get; set; }
     }
 
+    /// <summary>
+    /// What a volume creation or change lays out.
+    /// </summary>
     [Serializable]
-    public class VolumeCreate : BaseAction
+    public abstract class VolumeLayoutAction : BaseAction
     {
         public RaidLevel RaidLevel { get; set; }
         public string VolumeName { get; set; }
         public uint Size { get; set; }
         public StripSize StripSize { get; set; }
+        public LinkedList<uint> NonSourceDisks { get; set; }
+        public bool ValidateOnly { get; set; }
+    }
+
+    [Serializable]
+    public class VolumeCreate : VolumeLayoutAction
+    {
         public uint SourceDisk { get; set; }
-        public LinkedList<uint> NonSourceDisks { get; set; }
         public bool IsNVCacheVolCreate { get; set; }
-        public bool ValidateOnly { get; set; }
     }
 
     [Serializable]
-    public class VolumeModify : BaseAction
+    public class VolumeModify : VolumeLayoutAction
     {
-        public RaidLevel RaidLevel { get; set; }
-        public string VolumeName { get; set; }
-        public uint Size { get; set; }
-        public StripSize StripSize { get; set; }
         public uint Source { get; set; }
-        public LinkedList<uint> NonSourceDisks { get; set; }
-        public bool ValidateOnly { get; set; }
     }
 
     [Serializable]
-    public class VolumeIrrtCreate : BaseAction
+    public class VolumeIrrtCreate : VolumeLayoutAction
     {
-        public RaidLevel RaidLevel { get; set; }
-        public string VolumeName { get; set; }
-        public uint Size { get; set; }
-        public StripSize StripSize { get; set; }
         public uint SourceDisk { get; set; }
         public uint MasterDisk { get; set; }
-        public LinkedList<uint> NonSourceDisks { get; set; }
         public bool ManualSyncMode { get; set; }
-        public bool ValidateOnly { get; set; }
     }
 
     [Serializable]
