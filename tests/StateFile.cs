@@ -36,12 +36,14 @@ namespace IAStorDataMgrSvc.Tests
             }
         }
 
+        /// <summary>Replaces the state at once, so no reader sees it half written.</summary>
         public void Write(StorageState state)
         {
-            using (FileStream stream = File.Create(Path))
+            using (FileStream stream = File.Create(Path + ".new"))
             {
                 Serializer.Serialize(stream, state);
             }
+            File.Replace(Path + ".new", Path, null);
         }
 
         public void Dispose()
