@@ -54,7 +54,7 @@ namespace IAStorDataMgr
 
         public void Stop()
         {
-            if (mEngine != null)
+            if (mChannel != null)
             {
                 mEngine.Stop();
                 RemotingServices.Disconnect(mServer);

@@ -1,5 +1,7 @@
 using System;
 using System.Configuration;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using IAStorDataMgr;
 using IAStorUtil;
@@ -34,6 +36,23 @@ namespace IAStorDataMgrSvc.Tests
                 }
                 manager.Stop();
                 Assert.True(answered);
+            }
+        }
+
+        [Fact]
+        public void RelayWhosePortIsTakenStopsCleanly()
+        {
+            TcpListener holder = new TcpListener(IPAddress.Parse(ConfigurationManager.AppSettings["Address"]), int.Parse(ConfigurationManager.AppSettings["Port"]));
+            holder.Start();
+            try
+            {
+                EventRelay relay = new EventRelay(new FormattedLog(Log.Instance) { ResourceManager = IAStorDataMgr.L10N.IAStorDataMgr.ResourceManager });
+                Assert.ThrowsAny<SocketException>(() => relay.Start());
+                relay.Stop();
+            }
+            finally
+            {
+                holder.Stop();
             }
         }
     }
