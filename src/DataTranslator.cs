@@ -307,9 +307,8 @@ namespace IAStorDataMgr
                     observable.VerifyErrors     = volume.verifyErrors;
                     observable.VerifyBadBlocks  = volume.verifyBadBlocks;
                     // The result is migrProgress/migrRange as a percentage, for example 250/1000
-                    // gives 25.0. When migrRange is zero the double division gives NaN or Infinity
-                    // rather than throwing an exception.
-                    observable.PercentComplete  = ((double)volume.migrProgress / (double)volume.migrRange) * 100.0;
+                    // gives 25.0. A zero migrRange (no migration) gives 0.
+                    observable.PercentComplete  = volume.migrRange == 0 ? 0.0 : ((double)volume.migrProgress / (double)volume.migrRange) * 100.0;
                     observable.TotalSize        = volume.totalMB;
                     observable.State            = getVolumeState(volume);
                     observable.RawVolumeState   = volume.state;

@@ -240,7 +240,7 @@ namespace IAStorDataMgr
             {
                 stateOut = VolumeState.NormalOutOfSyncMasterMissing;
             }
-            else if ((recoveryState == DiskState.normal || masterState == DiskState.bad_block)
+            else if ((recoveryState == DiskState.normal || recoveryState == DiskState.bad_block)
             && (stateIn == VolumeState.failed)
             && (irrtSubState == IrrtSubstate.VerifyMerge))
             {

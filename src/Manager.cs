@@ -53,6 +53,10 @@ namespace IAStorDataMgr
         /// <returns>true if the manager has started.</returns>
         public bool Start()
         {
+            // Without a log there is no relay to start (see the constructor).
+            if (mRelay == null)
+                return false;
+
             //  Do startup work off the UI thread.
             ThreadPool.QueueUserWorkItem((o) =>
             {
@@ -71,8 +75,8 @@ namespace IAStorDataMgr
                 }
             });
             
-            // Always true, returned before the queued work has run. Relay failures show up only in
-            // the log.
+            // True whenever there is a relay, returned before the queued work has run. Relay
+            // failures show up only in the log.
             return true;
         }
 

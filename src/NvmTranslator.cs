@@ -68,8 +68,8 @@ namespace IAStorDataMgr
                         /* For missing volumes, do not check the display's volume name. If the hosting physical disk is
                          * still present, and the volume name was changed, volume name on the screen would be inaccurate.
                          */
-                        && !device.MissingVolume
-                        && string.Compare(volume.VolumeName, device.VolumeName, StringComparison.OrdinalIgnoreCase) == 0)
+                        && (device.MissingVolume
+                        || string.Compare(volume.VolumeName, device.VolumeName, StringComparison.OrdinalIgnoreCase) == 0))
                     {
                         // No break follows, so if several volumes match, the last one in the list
                         // wins.

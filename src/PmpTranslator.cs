@@ -29,6 +29,9 @@ namespace IAStorDataMgr
                             port1.MultiplierAttached != true)
                         {
                             port1.ParentPortId = port.Id;
+                            // A port named before this multiplier came up is named again here.
+                            port1.PortName = String.Format(CultureInfo.InvariantCulture,
+                                "{0}:{1}", port1.ScsiPort, port1.ScsiDevice);
                         }
                     }
                 }
@@ -37,8 +40,6 @@ namespace IAStorDataMgr
                 // ports with no parent are named "2".
                 if (port.ParentPortId != 0)
                 {
-                    // The parent may be set by a later multiplier port in the outer loop, after
-                    // this port was already named.
                     port.PortName = String.Format(CultureInfo.InvariantCulture,
                         "{0}:{1}", port.ScsiPort, port.ScsiDevice);
                 }

@@ -23,8 +23,8 @@ namespace IAStorDataMgr
         /// <summary>
         /// Caches the private ApplyAction overload found for each action type, so reflection runs
         /// once per type. A type with no matching overload is stored as null, so later calls skip
-        /// the lookup and return false. The dictionary itself has no lock, so concurrent first
-        /// calls for a new type both write it.
+        /// the lookup and return false. Calls from several client threads read and write it
+        /// under its own lock.
         /// </summary>
         private Dictionary<Type, MethodInfo> mMap = new Dictionary<Type, MethodInfo>();
 
@@ -69,18 +69,21 @@ namespace IAStorDataMgr
             // The runtime type is used, so an action must match an overload's exact parameter
             // type; a subclass with no overload of its own finds nothing.
             Type type = action.GetType();
-            if (!mMap.TryGetValue(type, out method))
+            lock (mMap)
             {
-                // Looks up overloads by exact parameter type among instance and static non-public
-                // methods. The public ApplyAction(BaseAction) is excluded by NonPublic, which
-                // stops this method from finding and calling itself.
-                method = GetType().GetMethod("ApplyAction",
-                        BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static,
-                    null,
-                    CallingConventions.Any,
-                    new Type[] { type },
-                        null);
-                mMap[type] = method;
+                if (!mMap.TryGetValue(type, out method))
+                {
+                    // Looks up overloads by exact parameter type among instance and static non-public
+                    // methods. The public ApplyAction(BaseAction) is excluded by NonPublic, which
+                    // stops this method from finding and calling itself.
+                    method = GetType().GetMethod("ApplyAction",
+                            BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static,
+                        null,
+                        CallingConventions.Any,
+                        new Type[] { type },
+                            null);
+                    mMap[type] = method;
+                }
             }
 
             if (method != null)

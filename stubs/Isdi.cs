@@ -14,6 +14,9 @@ namespace Middleware
 {
     public static class Isdi
     {
+        // Clients' actions arrive on several threads; their journal lines are appended one at a time.
+        private static readonly object JournalLock = new object();
+
         public static uint getSataStateCrc()
         {
             return StateCrc();
@@ -91,9 +94,12 @@ namespace Middleware
             IsdiError error = handles.All(handle => handle == 0 || store.DeviceList.ContainsKey(handle))
                 ? IsdiError.None : IsdiError.InvalidHandle;
 
-            File.AppendAllText(StateStore.StatePath + ".actions",
-                string.Format(CultureInfo.InvariantCulture, "{0} {1} -> {2}{3}",
-                    actionType, parameters, error, Environment.NewLine));
+            lock (JournalLock)
+            {
+                File.AppendAllText(StateStore.StatePath + ".actions",
+                    string.Format(CultureInfo.InvariantCulture, "{0} {1} -> {2}{3}",
+                        actionType, parameters, error, Environment.NewLine));
+            }
             return error;
         }
 

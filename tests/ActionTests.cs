@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using IAStorCommon;
 using IAStorDataMgr;
 using IAStorUtil.StorageAction;
@@ -13,6 +16,11 @@ namespace IAStorDataMgrSvc.Tests
     {
         [Serializable]
         class UnknownAction : BaseAction
+        {
+        }
+
+        [Serializable]
+        class Probe<T> : BaseAction
         {
         }
 
@@ -125,6 +133,34 @@ namespace IAStorDataMgrSvc.Tests
                 Assert.Equal(SdiError.None, action.Error);
                 Assert.Empty(state.Journal);
             }
+        }
+
+        [Fact]
+        public void FirstActionsOfNewTypesFromSeveralThreadsAllGetAnAnswer()
+        {
+            BaseAction[] probes = typeof(object).Assembly.GetExportedTypes().Where(t => t.IsClass && !t.ContainsGenericParameters)
+                .Select(t => (BaseAction)Activator.CreateInstance(typeof(Probe<>).MakeGenericType(t))).ToArray();
+            ConcurrentBag<Exception> faults = new ConcurrentBag<Exception>();
+            Barrier barrier = new Barrier(4);
+            Thread[] threads = Enumerable.Range(0, 4).Select(k => new Thread(() =>
+            {
+                barrier.SignalAndWait();
+                for (int i = k; i < probes.Length; i += 4)
+                {
+                    try
+                    {
+                        StorageActions.SingletonInstance.ApplyAction(probes[i]);
+                    }
+                    catch (Exception e)
+                    {
+                        faults.Add(e);
+                    }
+                }
+            })).ToArray();
+            foreach (Thread thread in threads)
+                thread.Start();
+            Assert.All(threads, thread => Assert.True(thread.Join(10000)));
+            Assert.Empty(faults);
         }
     }
 }

@@ -109,6 +109,8 @@ namespace IAStorDataMgrSvc.Tests
         [InlineData(false, DiskState.detached, DiskState.Normal, VolumeState.failed, IrrtSubstate.UpdateMask, VolumeState.out_of_sync_at_master_degraded)]
         [InlineData(true, DiskState.Normal, DiskState.Normal, VolumeState.failed, IrrtSubstate.UpdateMask, VolumeState.unknown)]
         [InlineData(false, DiskState.Normal, DiskState.Normal, VolumeState.migration, IrrtSubstate.Nothing, VolumeState.migration)]
+        [InlineData(true, DiskState.Normal, DiskState.bad_block, VolumeState.failed, IrrtSubstate.VerifyMerge, VolumeState.OutOfSyncMasterBad)]
+        [InlineData(true, DiskState.bad_block, DiskState.Missing, VolumeState.failed, IrrtSubstate.VerifyMerge, VolumeState.unknown)]
         public void RecoveryVolumeStateFollowsItsDisksAndMode(bool manual, DiskState master, DiskState recovery,
                                                               VolumeState stateIn, IrrtSubstate substate, VolumeState expected)
         {
@@ -126,14 +128,16 @@ namespace IAStorDataMgrSvc.Tests
         public void PortsBehindAMultiplierAreNamedPortColonDeviceAndTheMultiplierGoes()
         {
             PortTable plain = new PortTable { Id = 1, ScsiPort = 0 };
+            PortTable before = new PortTable { Id = 4, ScsiPort = 4, ScsiDevice = 0 };
             PortTable multiplier = new PortTable { Id = 5, ScsiPort = 4, MultiplierAttached = true };
             PortTable behind = new PortTable { Id = 6, ScsiPort = 4, ScsiDevice = 1 };
-            SystemData data = Data(plain, multiplier, behind);
+            SystemData data = Data(plain, before, multiplier, behind);
 
             PmpTranslator.Translate(data);
 
-            Assert.Equal(new[] { plain, behind }, data.Ports);
+            Assert.Equal(new[] { plain, before, behind }, data.Ports);
             Assert.Equal("0", plain.PortName);
+            Assert.Equal("4:0", before.PortName);
             Assert.Equal("4:1", behind.PortName);
             Assert.Equal(5u, behind.ParentPortId);
         }

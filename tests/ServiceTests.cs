@@ -40,6 +40,16 @@ namespace IAStorDataMgrSvc.Tests
         }
 
         [Fact]
+        public void ManagerWithoutALogDoesNotStart()
+        {
+            using (Manager manager = new Manager(null))
+            {
+                Assert.False(manager.Start());
+                manager.Stop();
+            }
+        }
+
+        [Fact]
         public void RelayWhosePortIsTakenStopsCleanly()
         {
             TcpListener holder = new TcpListener(IPAddress.Parse(ConfigurationManager.AppSettings["Address"]), int.Parse(ConfigurationManager.AppSettings["Port"]));
