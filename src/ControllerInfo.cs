@@ -7,23 +7,23 @@ namespace IAStorDataMgr
 {
     internal class ControllerInfo
     {
-        #region A Global Variables
+        #region Global Variables
         /// <summary>
         /// Filled once in the static constructor and only read afterwards, so lookups need no
         /// locking.
         /// </summary>
         private static Dictionary<uint, string> DevIdLookupTable;
         private static String DefaultControllerName = "Unknown Controller";
-        #endregion A Global Variables
+        #endregion Global Variables
 
-        #region B Constructors
+        #region Constructors
         // private constructor to prevent instantiation
         private ControllerInfo()
         {
         }
-        #endregion B Constructors
+        #endregion Constructors
 
-        #region C Local Methods
+        #region Local Methods
 
         /// <summary>
         /// Static constructor to set up the Devid to Controller String table
@@ -84,6 +84,6 @@ namespace IAStorDataMgr
             return retVal;
         }
 
-        #endregion C Local Methods
+        #endregion Local Methods
     }
 }
