@@ -82,7 +82,6 @@ namespace IAStorDataMgr
                 uint sataStateCrc = Isdi.getSataStateCrc();
                 uint raidStateCrc = Isdi.getRaidStateCrc();
                 DateTime loadTimer = DateTime.Now;
-                uint loadCount = 0;
 
                 // Re-run the load until two passes in a row read the same SATA and RAID state CRCs
                 // and the store reports valid. The CRCs from just before the first Load count as
@@ -104,9 +103,6 @@ namespace IAStorDataMgr
                     // shows up as a mismatch and forces another pass.
                     sataStateCrc = Isdi.getSataStateCrc();
                     raidStateCrc = Isdi.getRaidStateCrc();
-
-                    // loadCount is only incremented here and is never read in this method.
-                    loadCount++;
 
                     // Make sure we wait up to timeout-time for a valid store state
                     if (!stateStore.IsValid && (loadTimer.AddMilliseconds(MaxDataLoadTimeMs) < DateTime.Now))
@@ -575,10 +571,9 @@ namespace IAStorDataMgr
         /// </summary>
         static VolumeState getVolumeState(DeviceVolumeTable volTable)
         {
-            // This is a direct cast through int, so the two VolumeState enums must keep the same
+            // This is a direct cast by number, so the two VolumeState enums must keep the same
             // numeric values. An unknown value passes through without any check.
-            VolumeState state = (VolumeState)((int)volTable.state);
-            return state;
+            return (VolumeState)volTable.state;
         }
 
         static VolumeCacheState getVolumeCacheState(DeviceVolumeTable volTable)
@@ -750,12 +745,8 @@ namespace IAStorDataMgr
 
         static RaidType getRaidType(uint raidLevel)
         {
-            RaidType raidType = RaidType.SingleVolume;
-
-            // This is a direct numeric cast. The SingleVolume value set above is always
-            // overwritten.
-            raidType = (RaidType)raidLevel;
-            return raidType;
+            // This is a direct numeric cast.
+            return (RaidType)raidLevel;
         }
 
         /// <summary>
