@@ -17,12 +17,10 @@ namespace IAStorDataMgr
 
         public static SystemData Translate(SystemData dataIn)
         {
-            // This copies only the reference, so the volumes in dataIn are changed in place, and
-            // the same object is returned.
-            SystemData systemData = dataIn;
+            // The volumes in dataIn are changed in place, and the same object is returned.
             RaidLevelTable raidLevel;
 
-            foreach (VolumeTable volume in systemData.Volumes)
+            foreach (VolumeTable volume in dataIn.Volumes)
             {
                 raidLevel = dataIn.GetRaidLevelById(volume.RaidLevelId);
 
@@ -84,7 +82,7 @@ namespace IAStorDataMgr
                 }
             }
 
-            return systemData;
+            return dataIn;
         }
 
         private static VolumeState TranslateManualMode(

@@ -103,8 +103,7 @@ namespace IAStorDataMgr
             bool bResult = false;
             try
             {
-                StorageActions controller = StorageActions.SingletonInstance;
-                bResult = controller.ApplyAction(action);
+                bResult = StorageActions.SingletonInstance.ApplyAction(action);
                 if (bResult == false)
                 {
                     // Failures are logged with the action type and its error before clients are
