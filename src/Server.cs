@@ -134,7 +134,7 @@ namespace IAStorDataMgr
         {
             // One pool work item per client, so a slow or dead client does not delay the others or
             // the caller.
-            foreach (IEventSink e in mEventSinks)
+            foreach (IEventSink sink in mEventSinks)
             {
                 ThreadPool.QueueUserWorkItem(delegate(object o)
                 {
@@ -153,7 +153,7 @@ namespace IAStorDataMgr
                     {
                         mLog.WriteDebugInfo(ex.ToString());
                     }
-                }, e);
+                }, sink);
             }
 
             // Always true; delivery happens later and its outcome is not reported.
@@ -210,7 +210,7 @@ namespace IAStorDataMgr
         /// </summary>
         protected void OnStorageDataChanged(SystemData data)
         {
-            foreach (IEventSink e in mEventSinks)
+            foreach (IEventSink sink in mEventSinks)
             {
                 // The sink is passed as the state argument rather than captured, so each work item
                 // gets its own sink.
@@ -232,7 +232,7 @@ namespace IAStorDataMgr
                     {
                         mLog.WriteDebugInfo(ex.ToString());
                     }
-                }, e);
+                }, sink);
             }
         }
 
